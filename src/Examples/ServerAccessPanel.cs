@@ -59,8 +59,8 @@ namespace WexInstaller.Plugins.Examples
           ListViewItem item = serverList.Items.Add(package.NameWithVersion);
           item.Tag = package;
           item.SubItems.Add(package.Architecture.ToString());
-          var config = package.Controller as ServerProductConfigurationController;
-          // Assumes every server package's controller is a ServerProductConfigurationController.
+          var config = package.Controller as ServerConfigurationController;
+          // Assumes every server package's controller is a ServerConfigurationController.
           item.SubItems.Add(config.IsRunning() ? "Running" : "Stopped");
         }
       }
@@ -103,8 +103,8 @@ namespace WexInstaller.Plugins.Examples
 
     public override bool Next()
     {
-      controller.Settings.Username = ExistingUserTextBox.Text;
-      controller.Settings.Password = ExistingRootPasswordTextBox.Text;
+      controller.Settings.Username = ExistingUserTextBox.Text.Trim();
+      controller.Settings.Password = ExistingRootPasswordTextBox.Text.Trim();
       return base.Next();
     }
 
@@ -117,8 +117,8 @@ namespace WexInstaller.Plugins.Examples
       Package package = serverList.Items[index].Tag as Package;
 
       ServerConfigurationController controller = package.Controller as ServerConfigurationController;
-      // The check trims user and password, but Next stores the untrimmed text, so spaces at either
-      // end make the stored credentials differ from the checked ones.
+      // User and password are trimmed here and in Next alike, so the stored credentials are the
+      // checked ones.
       string user = ExistingUserTextBox.Text.Trim();
       string password = ExistingRootPasswordTextBox.Text.Trim();
 

@@ -28,6 +28,13 @@ namespace WexInstaller.Plugins.MEM_Agent
             CurrentState = ConfigState.ConfigurationUnnecessary;
             _hostOnlyConfig = true;
             _serviceName = "MySQLEnterpriseMonitorAgent";
+
+            ConfigSteps = new List<ConfigurationStep>()
+            {
+                new ConfigurationStep(Properties.Resources.MemConfigEventWritingBootstrapPropertiesInfo, 10, ProcessHostOptions),
+                new ConfigurationStep(Properties.Resources.MemConfigEventWritingNewUsersInfo, 10, ProcessDatabaseOptions),
+                new ConfigurationStep(Properties.Resources.MemConfigEventConfigureServiceInfo, 10, RegisterService)
+            };
         }
         #endregion
 
@@ -60,6 +67,14 @@ namespace WexInstaller.Plugins.MEM_Agent
             Pages.Clear();
             Pages.Add(new MemConfigMonitoringOptionsPanel(this));
             Pages.Add(new MemConfigEnterpriseMonitorOptionsPanel(this));
+        }
+
+        /// <summary>
+        /// The service is unregistered before the package's files go.
+        /// </summary>
+        public override void PreRemove()
+        {
+            UnregisterService();
         }
 
         /// <summary>
@@ -684,8 +699,8 @@ namespace WexInstaller.Plugins.MEM_Agent
         }
 
         /// <summary>
-        /// Values are copied unchanged. The warning signs do not stop Next, so an invalid or
-        /// mismatched entry still reaches the settings.
+        /// Values are copied unchanged. Next is allowed only while no warning sign shows, so an
+        /// invalid or mismatched entry does not reach the settings.
         /// </summary>
         public override bool Next()
         {
@@ -711,6 +726,13 @@ namespace WexInstaller.Plugins.MEM_Agent
 
         private void UpdateNextButton()
         {
+            UpdateButtons();
+        }
+
+        public override bool NextOk()
+        {
+            return !hostnameErrorSign.Visible && !tomcatSSLPortErrorSign.Visible &&
+                   !agentNameErrorSign.Visible && !agentPasswordErrorSign.Visible;
         }
 
         private void agentPasswordsTextBox_TextChanged(object sender, EventArgs e)

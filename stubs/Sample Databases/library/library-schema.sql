@@ -1,0 +1,21 @@
+DROP DATABASE IF EXISTS library;
+CREATE DATABASE library;
+USE library;
+
+CREATE TABLE book (
+  id INT PRIMARY KEY,
+  title VARCHAR(100) NOT NULL,
+  loans INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE loan (
+  book_id INT NOT NULL REFERENCES book (id),
+  loaned_on DATE NOT NULL
+);
+
+DELIMITER ;;
+CREATE TRIGGER loan_counts AFTER INSERT ON loan FOR EACH ROW
+BEGIN
+  UPDATE book SET loans = loans + 1 WHERE id = NEW.book_id;
+END;;
+DELIMITER ;
