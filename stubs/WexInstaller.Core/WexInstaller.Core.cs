@@ -166,7 +166,8 @@ namespace WexInstaller.Core.Controllers
     public int Version { get; private set; }
   }
 
-  /// <summary>A step of a configuration: it fails when its method returns false or throws.</summary>
+  /// <summary>A step of a configuration: it fails when its method returns false or throws. The
+  /// weight sizes the step in the host's progress bar, which this stand-in does not have.</summary>
   public class ConfigurationStep
   {
     readonly Func<bool> method;
@@ -179,12 +180,10 @@ namespace WexInstaller.Core.Controllers
     public ConfigurationStep(string description, int weight, Func<bool> method)
     {
       Description = description;
-      Weight = weight;
       this.method = method;
     }
 
     public string Description { get; private set; }
-    public int Weight { get; private set; }
 
     public bool Execute()
     {
