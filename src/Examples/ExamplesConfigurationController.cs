@@ -172,6 +172,7 @@ namespace WexInstaller.Plugins.Examples
         _mysqlProcess.Kill();
         _mysqlProcess.WaitForExit();
         this.ReportStatus("Stopped server process: " + _mysqlProcess.StartInfo.FileName + _mysqlProcess.StartInfo.Arguments);
+        _mysqlProcess.Dispose();
       }
     }
 
@@ -236,15 +237,13 @@ namespace WexInstaller.Plugins.Examples
             try
             {
               // Scripts are read as Latin-1 whatever their actual encoding.
-              var tr = new StreamReader(db.SchemaFile, Encoding.GetEncoding("Latin1"));
-              var val = tr.ReadToEnd();
+              var val = File.ReadAllText(db.SchemaFile, Encoding.GetEncoding("Latin1"));
               script.Query = val;
               script.Execute();
 
               if (!string.IsNullOrEmpty(db.DataFile))
               {
-                var tr2 = new StreamReader(db.DataFile, Encoding.GetEncoding("Latin1"));
-                var val2 = tr2.ReadToEnd();
+                var val2 = File.ReadAllText(db.DataFile, Encoding.GetEncoding("Latin1"));
                 script.Query = val2;
                 script.Execute();
               }

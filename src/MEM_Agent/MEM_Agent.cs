@@ -110,6 +110,7 @@ namespace WexInstaller.Plugins.MEM_Agent
         bool ExecuteExternalProcess(ProcessStartInfo psi, List<string> inputs)
         {
             bool processStatus = false;
+            System.Diagnostics.Process p = null;
 
             try
             {
@@ -128,7 +129,7 @@ namespace WexInstaller.Plugins.MEM_Agent
                     psi.FileName +
                     psi.Arguments);
 
-                var p = new System.Diagnostics.Process();
+                p = new System.Diagnostics.Process();
                 p.StartInfo = psi;
                 p.OutputDataReceived += new System.Diagnostics.DataReceivedEventHandler
                 (
@@ -178,6 +179,11 @@ namespace WexInstaller.Plugins.MEM_Agent
                                            Environment.NewLine +
                                            ex.Message +
                                            Environment.NewLine);
+            }
+            finally
+            {
+                if (p != null)
+                    p.Dispose();
             }
 
             return processStatus;
@@ -307,6 +313,7 @@ namespace WexInstaller.Plugins.MEM_Agent
             // them, and the values inside ++JvmOptions are separated by semicolons.
             bool registerStatus = ProcessMemAgentAction("//IS//" + _serviceName +
                         " --Install=\"{0}\\bin\\memAgent.exe\"" +
+                        " --DisplayName=\"MySQL Enterprise Monitor Agent\"" +
                         " --Description=\"MySQL Enterprise Agent 3.0\"" +
                         " --Startup=auto" +
                         " --Jvm=\"{0}\\java\\bin\\client\\jvm.dll\"" +
@@ -351,7 +358,8 @@ namespace WexInstaller.Plugins.MEM_Agent
 
         /// <summary>
         /// Starts the service, then waits up to 45 seconds for Running. If it times out or the
-        /// start fails, the exception leaves this method and the trace line is still written.
+        /// start fails, the exception leaves this method and the controller is still closed and the
+        /// trace line still written.
         /// </summary>
         private bool StartService()
         {
@@ -362,13 +370,15 @@ namespace WexInstaller.Plugins.MEM_Agent
                 _serviceInstance = new ServiceController(_serviceName);
                 _serviceInstance.Start();
                 _serviceInstance.WaitForStatus(ServiceControllerStatus.Running, new TimeSpan(0, 0, 45));
-                // DisplayName is set only after the service has reached Running.
+                // Sets only this controller's name; the service's display name is given at
+                // registration.
                 _serviceInstance.DisplayName = "MySQL Enterprise Monitor Agent";
-                _serviceInstance.Close();
                 serviceUpdated = true;
             }
             finally
             {
+                if (_serviceInstance != null)
+                    _serviceInstance.Close();
                 Logger.LogTrace("Finished attempting service update.");
             }
 

@@ -18,11 +18,8 @@ namespace System.ServiceProcess
       this.name = name;
     }
 
-    public string DisplayName
-    {
-      get { return (string)Read("DisplayName"); }
-      set { Write("DisplayName", value); }
-    }
+    /// <summary>Setting it names only this controller; the registered service keeps its own.</summary>
+    public string DisplayName { get; set; }
 
     public void Start()
     {
