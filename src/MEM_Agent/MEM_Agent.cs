@@ -194,7 +194,7 @@ namespace WexInstaller.Plugins.MEM_Agent
         /// Runs the bundled java.exe under agent\ with the bootstrap class. The caller's argument
         /// string is appended as given, so it must begin with a space and already be quoted.
         /// </summary>
-        private bool ProcessAgentBoostrap(string additionalArguments, List<string> inputs)
+        private bool ProcessAgentBootstrap(string additionalArguments, List<string> inputs)
         {
 
             var psi = new System.Diagnostics.ProcessStartInfo();
@@ -246,7 +246,7 @@ namespace WexInstaller.Plugins.MEM_Agent
             var inputs = new List<string>();
             inputs.Add(Settings.AgentPassword);
 
-            bool bootstrapStatus = ProcessAgentBoostrap(extraParams, inputs);
+            bool bootstrapStatus = ProcessAgentBootstrap(extraParams, inputs);
 
             if (!bootstrapStatus)
                 ReportError(Properties.Resources.MemConfigEventWritingBootstrapPropertiesError);
@@ -296,7 +296,7 @@ namespace WexInstaller.Plugins.MEM_Agent
                 !string.IsNullOrEmpty(Settings.LimitedUsername))
                 extraParams += " --auto-manage-extra-users";
 
-            bool bootstrapStatus = ProcessAgentBoostrap(extraParams, inputs);
+            bool bootstrapStatus = ProcessAgentBootstrap(extraParams, inputs);
 
             if (!bootstrapStatus)
                 ReportError(Properties.Resources.MemConfigEventWritingNewUsersError);
