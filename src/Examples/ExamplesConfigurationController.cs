@@ -237,14 +237,12 @@ namespace WexInstaller.Plugins.Examples
             try
             {
               // Scripts are read as Latin-1 whatever their actual encoding.
-              var val = File.ReadAllText(db.SchemaFile, Encoding.GetEncoding("Latin1"));
-              script.Query = val;
+              script.Query = File.ReadAllText(db.SchemaFile, Encoding.GetEncoding("Latin1"));
               script.Execute();
 
               if (!string.IsNullOrEmpty(db.DataFile))
               {
-                var val2 = File.ReadAllText(db.DataFile, Encoding.GetEncoding("Latin1"));
-                script.Query = val2;
+                script.Query = File.ReadAllText(db.DataFile, Encoding.GetEncoding("Latin1"));
                 script.Execute();
               }
                 
